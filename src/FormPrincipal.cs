@@ -506,11 +506,13 @@ namespace PelvaRix
 
         /// <summary>
         /// Matches the service name exactly and case-sensitively against installed Windows
-        /// services.
+        /// services; where the host has no service manager (Mono), the service is not installed.
         /// </summary>
         private static bool CheckService(string ServiceName)
         {
-            ServiceController[] services = ServiceController.GetServices();
+            ServiceController[] services;
+            try { services = ServiceController.GetServices(); }
+            catch (NotImplementedException) { return false; }
             bool isServiceExist = false;
             foreach (ServiceController controller in services)
             {
