@@ -1,6 +1,14 @@
 #!/usr/bin/env bash
-# Builds the program and opens its window under Mono.
+# Builds the program and its stand-ins, starts the stand-ins of stubs/ on 127.0.0.1, then runs the
+# program under Mono (arguments are passed on: /silent, /silentimport). Stand-ins:
+#   SQL Server: 127.0.0.1,14330, login sa, password Sage#2026, sample bases PAIE_ALPHA and PAIE_BETA
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build src/PelvaRix.csproj -nologo -v q
+dotnet build stubs/PelvaRix.Stubs.csproj -nologo -v q
+work=$(mktemp -d)
+trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$work"' EXIT
+stub() { dotnet stubs/bin/Debug/net10.0/PelvaRix.Stubs.dll "$@" > "$work/$1.log" & }
+stub sql --port 14330 --login sa --password 'Sage#2026' --data "$work/bases" --sample stubs/sample
+for _ in $(seq 100); do grep -q listening "$work/sql.log" && break; sleep 0.2; done
 MONO_IOMAP=all mono src/bin/Debug/net48/PelvaRix.exe "$@"

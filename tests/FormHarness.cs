@@ -12,7 +12,7 @@ namespace PelvaRix.Tests
     /// Runs the real window on the test's thread, with a data folder of its own (XDG_DATA_HOME).
     /// Under Mono a message box is modal and blocks: a timer records its text and closes it.
     /// </summary>
-    sealed class FormHarness : IDisposable
+    public sealed class FormHarness : IDisposable
     {
         public readonly string Home = Path.Combine(Path.GetTempPath(), "pelvarix-" + Guid.NewGuid().ToString("N"));
         public readonly List<string> Messages = new List<string>();

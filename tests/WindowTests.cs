@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -6,19 +7,29 @@ using Xunit;
 
 namespace PelvaRix.Tests
 {
+    [Collection("stands")]
     public class WindowTests
     {
+        readonly Stands stands;
+
+        public WindowTests(Stands stands) => this.stands = stands;
+
         [Fact]
         public void OpenWindowFillsFieldsFromSavedFiles()
         {
             using (var ui = new FormHarness())
             {
-                ui.Save("databdd.xml", "<item><serverbdd>srv</serverbdd><loginbdd>sa</loginbdd><passwordbdd></passwordbdd></item>");
+                stands.SaveSql(ui);
+                stands.SaveBases(ui, "PAIE_ALPHA");
                 ui.Save("dataapi.xml", "<item><urlapi>http://127.0.0.1:1/</urlapi><keyapi>k1</keyapi></item>");
                 ui.Save("dataimport.xml", "<item><pathimport>/imp</pathimport><pathpaie>/paie</pathpaie></item>");
                 ui.Open();
-                Assert.Equal("srv", ui.Get<TextBox>("ServeurSQL").Text);
+                Assert.Equal(stands.SqlServer, ui.Get<TextBox>("ServeurSQL").Text);
                 Assert.Equal("sa", ui.Get<TextBox>("LoginSQL").Text);
+                Assert.Equal(Stands.Password, ui.Get<TextBox>("PasswordSQL").Text);
+                var list = ui.Get<CheckedListBox>("ListeBaseSage");
+                Assert.Equal(new[] { "PAIE_ALPHA", "PAIE_BETA" }, list.Items.Cast<string>());
+                Assert.Equal(new[] { "PAIE_ALPHA" }, list.CheckedItems.Cast<string>());
                 Assert.Equal("http://127.0.0.1:1/", ui.Get<TextBox>("UrlApiField").Text);
                 Assert.Equal("k1", ui.Get<TextBox>("ApiKeyField").Text);
                 Assert.Equal("/imp", ui.Get<Label>("pathconnectimport").Text);
