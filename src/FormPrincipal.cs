@@ -328,9 +328,6 @@ namespace PelvaRix
         private async Task TestApi()
         {
             var client = new HttpClient();
-            // new Uri throws on an empty or relative URL before the try block, and the exception
-            // is lost because the caller does not await this task.
-            client.BaseAddress = new Uri(UrlApiField.Text);
             // Add an Accept header for JSON format.
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Add("X-API-Key", ApiKeyField.Text);
@@ -343,6 +340,7 @@ namespace PelvaRix
 
             try
             {
+                client.BaseAddress = new Uri(UrlApiField.Text);
                 int status = await GetTestApi(client);
                 // Only 200 counts as success and 401 is reported as a key problem; any other
                 // status is reported as a URL problem.
