@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.ServiceProcess;
+using System.Threading.Tasks;
 using PelvaRix;
 
 namespace PelvaRix
@@ -48,19 +49,21 @@ namespace PelvaRix
 
 
         }
+        // Both silent modes wait for their task to end, run off this thread: the ProgressBar
+        // installs a WindowsFormsSynchronizationContext, on which a plain wait never ends.
         private static void WorkSilently()
         {
 
             WithoutFOrm NewForm = new WithoutFOrm();
             ProgressBar barrechargement = new ProgressBar();
-            NewForm.synchroData(false, null);
+            Task.Run(() => NewForm.synchroData(false, null)).Wait();
         }
         private static void ImportSilently()
         {
 
             WithoutFOrm NewForm = new WithoutFOrm();
             ProgressBar barrechargement = new ProgressBar();
-            NewForm.GenerateExport(false);
+            Task.Run(() => NewForm.GenerateExport(false)).Wait();
         }
 
     }

@@ -167,6 +167,15 @@ namespace PelvaRix
 
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
+            try
+            {
+                listecompteur = JArray.Parse(await GetCompteurApi(client)).ToObject<List<JObject>>();
+            }
+            catch (Exception)
+            {
+                sqlerror += "Echec Synchro liste compteur ";
+            }
+
             foreach (var nbd in list_bdd_sql)
             {
                 namebasesql = nbd;
@@ -403,7 +412,7 @@ namespace PelvaRix
 
                         jobjectgeneric.namebase = namebasesql;
                         jobjectgeneric.datedebut = name_course;
-                        jobjectgeneric.datefin = name_course;
+                        jobjectgeneric.datefin = code_course;
                         listeholiday.Add(jobjectgeneric);
                     }
 
@@ -708,6 +717,22 @@ namespace PelvaRix
 
             try
             {
+                var ret3 = await PostHolydApi(client, Newtonsoft.Json.JsonConvert.SerializeObject(listeholiday));
+                if (ret3 == 200)
+                {
+                    if (isForm) progressBarSynchro.Value = 80;
+                }
+                else if (ret3 == 401) sqlerror += "Echec Synchro holiday key api";
+                else if (ret3 == 301) sqlerror += "Mettez à jour votre version";
+                else sqlerror += "Echec Synchro holiday ";
+            }
+            catch (Exception)
+            {
+                sqlerror += "Echec Synchro holiday ";
+            }
+
+            try
+            {
                 string listeuser = Newtonsoft.Json.JsonConvert.SerializeObject(listeuserdepot);
                 var ret4 = await PostUserdApi(client, listeuser);
                 if (ret4.ToString() == "200")
@@ -769,6 +794,18 @@ namespace PelvaRix
                 sqlerror += "Echec Synchro evennement ";
             }
 
+            try
+            {
+                var ret6 = await PostCompteurdApi(client, Newtonsoft.Json.JsonConvert.SerializeObject(listetypenbegenerique));
+                if (ret6 == 401) sqlerror += "Echec Synchro compteur key api";
+                else if (ret6 == 301) sqlerror += "Mettez à jour votre version";
+                else if (ret6 != 200) sqlerror += "Echec Synchro compteur ";
+            }
+            catch (Exception)
+            {
+                sqlerror += "Echec Synchro compteur ";
+            }
+
             if (pathpaie != "")
             {
                 string fileName_find_import = "";
@@ -804,6 +841,17 @@ namespace PelvaRix
                                 oldlineu = lineu;
                             }
 
+                        }
+                        try
+                        {
+                            var ret7 = await PostErreurLog(client, Newtonsoft.Json.JsonConvert.SerializeObject(list_ligne_user));
+                            if (ret7 == 401) sqlerror += "Echec Synchro log key api";
+                            else if (ret7 == 301) sqlerror += "Mettez à jour votre version";
+                            else if (ret7 != 200) sqlerror += "Echec Synchro log ";
+                        }
+                        catch (Exception)
+                        {
+                            sqlerror += "Echec Synchro log ";
                         }
                     }
                 }
