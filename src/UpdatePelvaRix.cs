@@ -57,7 +57,7 @@ namespace PelvaRix
 
                     string VersionActuelle = version.ToString();
 
-                    string RequestUri = "https://interface.pelvarix.example/update.xml";
+                    string RequestUri = Properties.Settings.Default.ServiceUpdateUrl;
                     XmlTextReader reader = new XmlTextReader(RequestUri);
 
 

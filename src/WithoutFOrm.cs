@@ -1219,7 +1219,7 @@ namespace PelvaRix
                 string BaseUri = "";
                 string element = "";
                 string versionform = System.Windows.Forms.Application.ProductVersion;
-                XmlTextReader reader = new XmlTextReader("https://updates.example/update.xml");
+                XmlTextReader reader = new XmlTextReader(Properties.Settings.Default.UpdateUrl);
                 reader.DtdProcessing = DtdProcessing.Prohibit;
                 while (reader.Read())
                 {

@@ -42,7 +42,7 @@ namespace PelvaRix.Tests
                 ui.Get<Button>("startimport").PerformClick();
 
                 string sick = Path.Combine(import, "PAIE_ALPHA", "PAIE_ALPHA_RR.txt");
-                Assert.True(ui.WaitFor(() => File.Exists(sick) && File.ReadAllLines(sick).Length == 1));
+                Assert.True(FormHarness.WaitFor(() => File.Exists(sick) && File.ReadAllLines(sick).Length == 1));
                 Assert.Equal(new[] { "0002;MAL;10112026;14112026" }, File.ReadAllLines(sick));
                 Assert.Equal(new[] { "0001;CP;01122026;05122026", "0002;RTT;08122026;08122026" },
                     File.ReadAllLines(Path.Combine(import, "PAIE_ALPHA", "PAIE_ALPHA_EV.txt")));

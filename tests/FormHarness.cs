@@ -61,7 +61,7 @@ namespace PelvaRix.Tests
         }
 
         /// <summary>Runs the message loop until the condition holds, or 30 seconds.</summary>
-        public bool WaitFor(Func<bool> condition)
+        public static bool WaitFor(Func<bool> condition)
         {
             DateTime end = DateTime.Now.AddSeconds(30);
             while (!condition())

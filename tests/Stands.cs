@@ -13,18 +13,21 @@ namespace PelvaRix.Tests
         public const string ApiKey = "test-key";
         public static readonly string Root = FindRoot();
         public readonly string Work = Path.Combine(Path.GetTempPath(), "pelvarix-stands-" + Guid.NewGuid().ToString("N"));
-        readonly Process sql, api;
+        readonly Process sql, api, newerFeed;
 
         public Stands()
         {
             sql = Start(out int sqlPort, "sql", "--login", "sa", "--password", Password, "--data", Path.Combine(Work, "sql"), "--sample", Path.Combine(Root, "stubs", "sample"));
             api = Start(out int apiPort, "api", "--key", ApiKey, "--data", Path.Combine(Root, "stubs", "api-data.json"), "--out", Received, "--version", "1.0.0.0");
+            newerFeed = Start(out int feedPort, "api", "--key", ApiKey, "--data", Path.Combine(Root, "stubs", "api-data.json"), "--out", Path.Combine(Work, "feed"), "--version", "2.0.0.0");
+            NewerFeedUrl = "http://127.0.0.1:" + feedPort + "/update.xml";
             SqlServer = "127.0.0.1," + sqlPort;
             ApiUrl = "http://127.0.0.1:" + apiPort + "/";
         }
 
         public string SqlServer { get; }
         public string ApiUrl { get; }
+        public string NewerFeedUrl { get; }
         public string Received => Path.Combine(Work, "received");
 
         /// <summary>Starts a stand-in with a free port and returns once it listens.</summary>
@@ -58,7 +61,7 @@ namespace PelvaRix.Tests
 
         public void Dispose()
         {
-            foreach (Process p in new[] { sql, api }) { p.Kill(); p.Dispose(); }
+            foreach (Process p in new[] { sql, api, newerFeed }) { p.Kill(); p.Dispose(); }
             try { Directory.Delete(Work, true); } catch (IOException) { }
         }
 
