@@ -42,12 +42,11 @@ namespace PelvaRix.Tests
 
         public string Read(string file) => File.ReadAllText(Path.Combine(DataDir, file));
 
-        public FormPrincipal Open()
+        public void Open()
         {
             Form = new FormPrincipal();
             Form.Show();
             Application.DoEvents();
-            return Form;
         }
 
         public T Get<T>(string name) where T : Control => (T)Form.Controls.Find(name, true).Single();

@@ -31,7 +31,7 @@ namespace PelvaRix.Tests
         public string Received => Path.Combine(Work, "received");
 
         /// <summary>Starts a stand-in with a free port and returns once it listens.</summary>
-        public static Process Start(out int port, params string[] args)
+        static Process Start(out int port, params string[] args)
         {
             string dll = Path.Combine(Root, "stubs", "bin", "Debug", "net10.0", "PelvaRix.Stubs.dll");
             var info = new ProcessStartInfo("dotnet", string.Join(" ", new[] { dll, args[0], "--port", "0" }.Concat(args.Skip(1)).Select(a => "\"" + a + "\"")))
