@@ -181,6 +181,11 @@ namespace PelvaRix
                 namebasesql = nbd;
 
                 SqlConnection connexionsql = connexionserversql(serversql, namebasesql, loginsql, passwordsql, isForm);
+                if (connexionsql == null)
+                {
+                    sqlerror += "Echec connexion SQL base " + namebasesql + " ";
+                    continue;
+                }
                 string sqlpsc = "select ISNULL(Rue1,'') ,ISNULL(Rue2,'') ,ISNULL(FormeJuridique,''),ISNULL(RaisonSocial,''),ISNULL(CodePostal,'') ,ISNULL(Commune,'') ,ISNULL(Telephone1,'') from T_PSC";
 
                 SqlDataReader sqlrpsc = new SqlCommand(sqlpsc, connexionsql).ExecuteReader();
@@ -449,10 +454,10 @@ namespace PelvaRix
                     string codedepartement = sqlreader.GetString(8);
                     string codecategorieuser = sqlreader.GetString(9);
                     string codeservice = sqlreader.GetString(10);
-                    string codeetab = sqlreader.GetString(11);
-                    string numsecu = sqlreader.GetString(12);
-                    string date_naissance = sqlreader.GetString(13);
-                    string situation_famille = sqlreader.GetString(14);
+                    string codeetab = sqlreader.IsDBNull(11) ? "" : sqlreader.GetString(11);
+                    string numsecu = sqlreader.IsDBNull(12) ? "" : sqlreader.GetString(12);
+                    string date_naissance = sqlreader.IsDBNull(13) ? "" : sqlreader.GetString(13);
+                    string situation_famille = sqlreader.IsDBNull(14) ? "" : sqlreader.GetString(14);
                     string nom = sqlreader.GetString(15);
                     string nomjeunefille = sqlreader.GetString(16);
                     string prenom = sqlreader.GetString(17);
@@ -464,7 +469,7 @@ namespace PelvaRix
                     string codequalite = sqlreader.GetString(23);
                     string aprevenir = sqlreader.GetString(24);
                     telephone = sqlreader.GetString(25);
-                    string codefonction = sqlreader.GetString(26);
+                    string codefonction = sqlreader.IsDBNull(26) ? "" : sqlreader.GetString(26);
                     string infodatenaissance = sqlreader.GetString(27);
                     string resteaprendre = sqlreader.GetString(28);
                     string aquisencour = sqlreader.GetString(29);
@@ -571,7 +576,7 @@ namespace PelvaRix
                     string sqlrequte = "";
                     if (constante_value == "CONSTANTES")
                     {
-                        sqlrequte = "SELECT  CASE WHEN AdresseMelProfessionnelle <> '' THEN AdresseMelProfessionnelle   ELSE [dbo].[T_SAL].EMail END,CAST(CAST(SUM(ISNULL(ValeurCumul,0)) as float) AS NVARCHAR(200)) FROM T_HCUM inner JOIN T_CST ON T_CST.CodeOperande1 = T_HCUM.Entite  inner join t_sal on t_sal.SA_CompteurNumero=T_HCUM.NumSalarie WHERE T_CST.TypeConstante = '6'  AND DateHist<= CAST(CAST(DATEPART(YEAR,getdate()) AS NVArchar(20))+'-12-12'  AS datetime) AND   DateHist>= CAST(CAST(DATEPART(YEAR,getdate()) AS NVArchar(20))+'-01-01'  AS datetime)AND  (AdresseMelProfessionnelle<>'' OR EMail<>'') AND CodeConstante=@code group by AdresseMelProfessionnelle,EMail order by  AdresseMelProfessionnelle,EMail";
+                        sqlrequte = "SELECT  CASE WHEN AdresseMelProfessionnelle <> '' THEN AdresseMelProfessionnelle   ELSE [dbo].[T_SAL].EMail END,CAST(CAST(SUM(ISNULL(ValeurCumul,0)) as float) AS NVARCHAR(200)) FROM T_HCUM inner JOIN T_CST ON T_CST.CodeOperande1 = T_HCUM.Entite  inner join t_sal on t_sal.SA_CompteurNumero=T_HCUM.NumSalarie WHERE T_CST.TypeConstante = '6'  AND DateHist<= CAST(CAST(DATEPART(YEAR,getdate()) AS NVArchar(20))+'-12-31'  AS datetime) AND   DateHist>= CAST(CAST(DATEPART(YEAR,getdate()) AS NVArchar(20))+'-01-01'  AS datetime)AND  (AdresseMelProfessionnelle<>'' OR EMail<>'') AND CodeConstante=@code group by AdresseMelProfessionnelle,EMail order by  AdresseMelProfessionnelle,EMail";
 
                     }
                     if (constante_value == "RUBRIQUES")

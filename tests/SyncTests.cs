@@ -31,6 +31,20 @@ namespace PelvaRix.Tests
         }
 
         [Fact]
+        public void SyncGoesOnPastABaseThatCannotBeOpenedAndSaysSo()
+        {
+            using (var ui = Saved(new FormHarness(), Stands.ApiKey))
+            {
+                stands.SaveBases(ui, "PAIE_GONE", "PAIE_ALPHA");
+                ui.Open();
+                Assert.Equal("Erreur de connexion SQL (délai dépassé ou paramètres invalides).", ui.Press("SynchroManuel"));
+                Assert.True(FormHarness.WaitFor(() => ui.Messages.Count == 2));
+                Assert.Equal("Echec connexion SQL base PAIE_GONE ", ui.Messages[1]);
+                Assert.Equal(new[] { "Alpha Industrie" }, Received("api_companies_sync").Select(c => (string)c["raisonsocial"]));
+            }
+        }
+
+        [Fact]
         public void SilentModeRunsToItsEndAndSendsTheSame()
         {
             using (var ui = Saved(new FormHarness(), Stands.ApiKey))
@@ -93,7 +107,7 @@ namespace PelvaRix.Tests
             Assert.Contains(Received("api_generic_sync"), g => (string)g["type"] == "categorie" && (string)g["code"] == "CAD");
             Assert.Equal(new[] { "LYO", "PAR" }, Received("api_etab_sync").Select(e => (string)e["code"]));
             Assert.Contains(Received("api_holiday_sync"), h => (string)h["datedebut"] == "2025-12-24" && (string)h["datefin"] == "2026-01-02");
-            Assert.Equal(new[] { "0001 MARTIN", "0002 DURAND", "B001 BERNARD" }, Received("api_employee_sync").Select(u => u["matricule"] + " " + u["nom"]));
+            Assert.Equal(new[] { "0001 MARTIN", "0002 DURAND", "B001 BERNARD", "B002 GARNIER" }, Received("api_employee_sync").Select(u => u["matricule"] + " " + u["nom"]));
             Assert.Contains(Received("api_typeabsence_sync"), t => (string)t["code"] == "CP" && (string)t["constsage"] == "CPPRIS");
             JArray counters = Received("compteursynchro");
             Assert.Contains(counters, c => (string)c["idcomtpeur"] == "1" && (string)c["email"] == "paul.martin@alpha.example");
