@@ -86,6 +86,7 @@ namespace PelvaRix
 
                         }
                     }
+                    reader.Close();
 
                     if (VersionActuelle != VersionInstance)
                     {
@@ -134,11 +135,11 @@ namespace PelvaRix
 
                                     _writeToApplicationEventLog("Dézippage fini. ", 200, EventLogEntryType.Information );
                                 }
-                                catch (Exception)
+                                catch (Exception ez)
                                 {
 
-                                    _writeToApplicationEventLog("Erreur de dézip. ", 200, EventLogEntryType.Information);
-
+                                    _writeToApplicationEventLog("Erreur de dézip. " + ez.Message, 200, EventLogEntryType.Information);
+                                    return;
                                 }
                               
                             }
@@ -146,6 +147,7 @@ namespace PelvaRix
                         else
                         {
                             _writeToApplicationEventLog("Problème lors du téléchargement du fichier", 200, EventLogEntryType.Information );
+                            return;
                         }
 
 
@@ -165,7 +167,7 @@ namespace PelvaRix
                     }
                 }
             }
-            catch (System.IO.IOException ex)
+            catch (Exception ex) when (ex is System.IO.IOException || ex is WebException || ex is XmlException)
             {
                 _writeToApplicationEventLog("Erreur durant la mise à jour, vérifier votre connexion internet sinon contactez le revendeur avec les message d'erreur : " + ex.Message, 500, EventLogEntryType.Error);
             }
@@ -180,6 +182,7 @@ namespace PelvaRix
 
             applicationLog.Source = "UpdateinterfacePelvaRix";
             applicationLog.WriteEntry(logMessage, logType, eventID);
+            applicationLog.Dispose();
 
         }
 

@@ -1245,6 +1245,7 @@ namespace PelvaRix
                             break;
                     }
                 }
+                reader.Close();
                 if (versionform == version)
                 {
                     if (isForm)
@@ -1302,6 +1303,7 @@ namespace PelvaRix
                                 {
                                     MessageBox.Show("Erreur durant le dezippage.");
                                 }
+                                return;
                             }
                         }
 
@@ -1312,6 +1314,7 @@ namespace PelvaRix
                         {
                             MessageBox.Show("Problème lors du téléchargement du fichier, vérifier l'accibilité  a internet.");
                         }
+                        return;
                     }
 
                     Process processinstall = new Process();
