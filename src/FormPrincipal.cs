@@ -188,9 +188,9 @@ namespace PelvaRix
             pathconnectimport.Text = pathimportxml;
             labelpathpaie.Text = pathpaiexml;
 
-            // The database list is only loaded when server, login and password are all non-empty;
-            // with an empty password nothing is queried and the list keeps its previous items.
-            if (serveurbddxml != "" && loginbddxml != "" && passwordbddxml != "")
+            // The database list is only loaded when server and login are non-empty; otherwise
+            // nothing is queried and the list keeps its previous items.
+            if (serveurbddxml != "" && loginbddxml != "")
             {
                 // "Exec" mode shows a message box on failure, so a wrong saved login produces a
                 // popup at every form load and after every SQL save.
