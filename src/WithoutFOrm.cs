@@ -13,7 +13,6 @@ using System.Net.Http.Headers;
 using System.Reflection;
 using System.Text;
 using System.Text.Json;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -556,17 +555,17 @@ namespace PelvaRix
 
                     foreach (var p in comptconst)
                     {
-                        if (p.Key.ToString() == "id")
+                        if (p.Key == "id")
                         {
                             rubrique_code = p.Value.ToString();
 
                         }
-                        if (p.Key.ToString() == "code")
+                        if (p.Key == "code")
                         {
                             constante_name = p.Value.ToString();
 
                         }
-                        if (p.Key.ToString() == "type")
+                        if (p.Key == "type")
                         {
                             constante_value = p.Value.ToString();
 
@@ -626,18 +625,18 @@ namespace PelvaRix
             {
                 string listsociete = Newtonsoft.Json.JsonConvert.SerializeObject(listesocietes);
                 var ret = await PostSocieteApi(client, listsociete);
-                if (ret.ToString() == "200")
+                if (ret == 200)
                 {
                     if (isForm)
                     {
                         progressBarSynchro.Value = 50;
                     }
                 }
-                else if (ret.ToString() == "401")
+                else if (ret == 401)
                 {
                     sqlerror += "Echec Synchro Societe key api";
                 }
-                else if (ret.ToString() == "301")
+                else if (ret == 301)
                 {
                     sqlerror += "Mettez à jour votre version";
                 }
@@ -647,7 +646,7 @@ namespace PelvaRix
                     sqlerror += "Echec SYnchro Societe";
                 }
             }
-            catch (Exception eg)
+            catch (Exception)
             {
                 sqlerror += "Echec Synchro SYnchro Societe";
             }
@@ -659,18 +658,18 @@ namespace PelvaRix
                 string listgeneric = Newtonsoft.Json.JsonConvert.SerializeObject(listegeneric);
 
                 var ret = await PostGenericRefApi(client, listgeneric);
-                if (ret.ToString() == "200")
+                if (ret == 200)
                 {
                     if (isForm)
                     {
                         progressBarSynchro.Value = 60;
                     }
                 }
-                else if (ret.ToString() == "401")
+                else if (ret == 401)
                 {
                     sqlerror += "Echec Synchro Generic reference key api";
                 }
-                else if (ret.ToString() == "301")
+                else if (ret == 301)
                 {
                     sqlerror += "Mettez à jour votre version";
                 }
@@ -681,7 +680,7 @@ namespace PelvaRix
                 }
 
             }
-            catch (Exception eg)
+            catch (Exception)
             {
                 sqlerror += "Echec Synchro Generic reference";
             }
@@ -692,7 +691,7 @@ namespace PelvaRix
                 string listetab = Newtonsoft.Json.JsonConvert.SerializeObject(listeetab);
 
                 var ret2 = await PostEtabApi(client, listetab);
-                if (ret2.ToString() == "200")
+                if (ret2 == 200)
                 {
                     if (isForm)
                     {
@@ -700,11 +699,11 @@ namespace PelvaRix
                     }
 
                 }
-                else if (ret2.ToString() == "401")
+                else if (ret2 == 401)
                 {
                     sqlerror += "Echec Synchro etablissement key api";
                 }
-                else if (ret2.ToString() == "301")
+                else if (ret2 == 301)
                 {
                     sqlerror += "Mettez à jour votre version";
                 }
@@ -714,7 +713,7 @@ namespace PelvaRix
                 }
 
             }
-            catch (Exception eg)
+            catch (Exception)
             {
                 sqlerror += "Echec Synchro etablissement";
 
@@ -740,7 +739,7 @@ namespace PelvaRix
             {
                 string listeuser = Newtonsoft.Json.JsonConvert.SerializeObject(listeuserdepot);
                 var ret4 = await PostUserdApi(client, listeuser);
-                if (ret4.ToString() == "200")
+                if (ret4 == 200)
                 {
                     if (isForm)
                     {
@@ -748,11 +747,11 @@ namespace PelvaRix
                     }
 
                 }
-                else if (ret4.ToString() == "401")
+                else if (ret4 == 401)
                 {
                     sqlerror += "Echec Synchro user key api";
                 }
-                else if (ret4.ToString() == "301")
+                else if (ret4 == 301)
                 {
                     sqlerror += "Mettez à jour votre version";
                 }
@@ -762,7 +761,7 @@ namespace PelvaRix
                 }
 
             }
-            catch (Exception eg)
+            catch (Exception)
             {
                 sqlerror += "Echec Synchro user ";
             }
@@ -772,7 +771,7 @@ namespace PelvaRix
                 string listeevent = Newtonsoft.Json.JsonConvert.SerializeObject(listeevents);
 
                 var ret5 = await PostEvennementdApi(client, listeevent);
-                if (ret5.ToString() == "200")
+                if (ret5 == 200)
                 {
                     if (isForm)
                     {
@@ -780,11 +779,11 @@ namespace PelvaRix
                     }
 
                 }
-                else if (ret5.ToString() == "401")
+                else if (ret5 == 401)
                 {
                     sqlerror += "Echec Synchro evennement key api";
                 }
-                else if (ret5.ToString() == "301")
+                else if (ret5 == 301)
                 {
                     sqlerror += "Mettez à jour votre version";
                 }
@@ -794,7 +793,7 @@ namespace PelvaRix
                 }
 
             }
-            catch (Exception eg)
+            catch (Exception)
             {
                 sqlerror += "Echec Synchro evennement ";
             }
@@ -929,7 +928,7 @@ namespace PelvaRix
             var response = await client
                 .GetAsync($"compteurliste/")
                 .ConfigureAwait(false);
-            return response.Content.ReadAsStringAsync().Result.ToString();
+            return response.Content.ReadAsStringAsync().Result;
 
         }
 
@@ -951,7 +950,7 @@ namespace PelvaRix
             StringContent myContent = new StringContent(listsociete, Encoding.UTF8, "application/json");
 
             var response = await client.PostAsync($"api/exportabsencesage", myContent).ConfigureAwait(false);
-            return response.Content.ReadAsStringAsync().Result.ToString();
+            return response.Content.ReadAsStringAsync().Result;
         }
 
         private static async Task<String> PostExportMaladie(HttpClient client, String listsociete)
@@ -960,7 +959,7 @@ namespace PelvaRix
             StringContent myContent = new StringContent(listsociete, Encoding.UTF8, "application/json");
 
             var response = await client.PostAsync($"api/exportmaladiesage", myContent).ConfigureAwait(false);
-            return response.Content.ReadAsStringAsync().Result.ToString();
+            return response.Content.ReadAsStringAsync().Result;
         }
 
         #region WebRequetSYnchroniser
@@ -1096,17 +1095,15 @@ namespace PelvaRix
 
                 try
                 {
-                    var ret = await PostExport(client, listsociete);
-                    if (ret.ToString() != "")
+                    var json = await PostExport(client, listsociete);
+                    if (json != "")
                     {
-                        var json = ret.ToString();
-                        System.Text.Json.Nodes.JsonNode.Parse(json);
                         JsonElement root = JsonDocument.Parse(json).RootElement;
                         JsonElement.ObjectEnumerator node = root.EnumerateObject();
                         while (node.MoveNext())
                         {
                             JsonProperty obj = node.Current;
-                            string nodeName = obj.Name.ToString();
+                            string nodeName = obj.Name;
                             JsonElement nodeValue = obj.Value;
                             String absPath = pathsend + "\\" + nodeName + @"\";
                             FileInfo fileInfo = new FileInfo(absPath);
@@ -1114,7 +1111,7 @@ namespace PelvaRix
                             {
                                 Directory.CreateDirectory(fileInfo.DirectoryName);
                             }
-                            StreamWriter writer = new StreamWriter(System.IO.Path.Combine(absPath, @nodeName + "_EV.txt"), true, new UTF8Encoding(true));
+                            StreamWriter writer = new StreamWriter(System.IO.Path.Combine(absPath, nodeName + "_EV.txt"), true, new UTF8Encoding(true));
                             foreach (JsonElement o1 in nodeValue.EnumerateArray())
                             {
                                 var datatrue = o1.ToString().TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' }).Split(new char[] { ',' });
@@ -1122,7 +1119,7 @@ namespace PelvaRix
 
                                 for (int j = 0; j < datatrue.Count(); j++)
                                 {
-                                    String data_split = datatrue[j].ToString();
+                                    String data_split = datatrue[j];
                                     data_split = data_split.Replace("\"", "");
                                     data_split = data_split.Replace("\\", "");
                                     data += data_split;
@@ -1149,17 +1146,15 @@ namespace PelvaRix
 
                 try
                 {
-                    var ret = await PostExportMaladie(client, listsociete);
-                    if (ret.ToString() != "")
+                    var json = await PostExportMaladie(client, listsociete);
+                    if (json != "")
                     {
-                        var json = ret.ToString();
-                        System.Text.Json.Nodes.JsonNode.Parse(json);
                         JsonElement root = JsonDocument.Parse(json).RootElement;
                         JsonElement.ObjectEnumerator node = root.EnumerateObject();
                         while (node.MoveNext())
                         {
                             JsonProperty obj = node.Current;
-                            string nodeName = obj.Name.ToString();
+                            string nodeName = obj.Name;
                             JsonElement nodeValue = obj.Value;
                             String absPath = pathsend + "\\" + nodeName + @"\";
                             FileInfo fileInfo = new FileInfo(absPath);
@@ -1167,7 +1162,7 @@ namespace PelvaRix
                             {
                                 Directory.CreateDirectory(fileInfo.DirectoryName);
                             }
-                            StreamWriter writer = new StreamWriter(System.IO.Path.Combine(absPath, @nodeName + "_RR.txt"), true, new UTF8Encoding(true));
+                            StreamWriter writer = new StreamWriter(System.IO.Path.Combine(absPath, nodeName + "_RR.txt"), true, new UTF8Encoding(true));
                             foreach (JsonElement o1 in nodeValue.EnumerateArray())
                             {
                                 var datatrue = o1.ToString().TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' }).Split(new char[] { ',' });
@@ -1175,7 +1170,7 @@ namespace PelvaRix
 
                                 for (int j = 0; j < datatrue.Count(); j++)
                                 {
-                                    String data_split = datatrue[j].ToString();
+                                    String data_split = datatrue[j];
                                     data_split = data_split.Replace("\"", "");
                                     data_split = data_split.Replace("\\", "");
                                     data += data_split;
@@ -1280,7 +1275,7 @@ namespace PelvaRix
 
                     // Create directory   
                     System.IO.Directory.CreateDirectory(exeConfigPath + "\\work");
-                    string path = "" + exeConfigPath + "\\work\\interfacetimerh.zip";
+                    string path = exeConfigPath + "\\work\\interfacetimerh.zip";
                     using (WebClient client = new WebClient())
                     {
                         client.DownloadFile(BaseUri, path);
@@ -1291,13 +1286,13 @@ namespace PelvaRix
                         {
                             try
                             {
-                                using (ZipFile zip = ZipFile.Read(@path))
+                                using (ZipFile zip = ZipFile.Read(path))
                                 {
                                     zip.ExtractAll(exeConfigPath + "\\work", ExtractExistingFileAction.Throw);
                                 }
-                                File.Delete(@path);
+                                File.Delete(path);
                             }
-                            catch (Exception e3)
+                            catch (Exception)
                             {
                                 if (isForm)
                                 {
@@ -1324,7 +1319,7 @@ namespace PelvaRix
                         startInfoinstall.Arguments = "/quiet ";
                     }
 
-                    startInfoinstall.FileName = "" + exeConfigPath + '\\' + outPutDirectory;
+                    startInfoinstall.FileName = exeConfigPath + '\\' + outPutDirectory;
                     processinstall.StartInfo = startInfoinstall;
 
                     processinstall.Start();
