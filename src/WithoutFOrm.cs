@@ -148,7 +148,7 @@ namespace PelvaRix
             List<JObject> listeetab = new List<JObject>();
             List<JObject> listeholiday = new List<JObject>();
             List<JObject> listeuserdepot = new List<JObject>();
-            List<JObject> listetypenbegenerique = new List<JObject>();
+            List<JObject> listevaleurscompteur = new List<JObject>();
             List<JObject> listeevents = new List<JObject>();
             List<JObject> listecompteur = new List<JObject>();
             if (isForm)
@@ -354,10 +354,10 @@ namespace PelvaRix
 
                 namecategorie = "";
                 codecategorie = "";
-                string name_course = "";
-                string code_course = "";
-                string rubrique_code = "";
-                string constante_value = "";
+                string datedebut = "";
+                string datefin = "";
+                string idcompteur = "";
+                string typecompteur = "";
                 string constante_code = "";
                 string constante_name = "";
                 string email = "";
@@ -403,27 +403,27 @@ namespace PelvaRix
                 namecategorie = "";
                 codecategorie = "";
                 connexionsql = connexionserversql(serversql, namebasesql, loginsql, passwordsql, isForm);
-                SqlDataReader sqlreCourse = new SqlCommand("select CAST(CONVERT(NVARCHAR, PeriodeDebut, 23) AS NVARCHAR),CAST(CONVERT(NVARCHAR, Periodefin, 23) AS NVARCHAR) from T_GHRCAL_SOCIETE where PeriodeDebut IS NOT NULL AND  DATEPART(YEAR,[PeriodeDebut]) IN (2022,2023,2024,2025,2026,2027,2028)", connexionsql).ExecuteReader();
-                while (sqlreCourse.Read())
+                SqlDataReader sqlrholiday = new SqlCommand("select CAST(CONVERT(NVARCHAR, PeriodeDebut, 23) AS NVARCHAR),CAST(CONVERT(NVARCHAR, Periodefin, 23) AS NVARCHAR) from T_GHRCAL_SOCIETE where PeriodeDebut IS NOT NULL AND  DATEPART(YEAR,[PeriodeDebut]) IN (2022,2023,2024,2025,2026,2027,2028)", connexionsql).ExecuteReader();
+                while (sqlrholiday.Read())
                 {
-                    name_course = sqlreCourse.GetString(0);
-                    code_course = sqlreCourse.GetString(1);
+                    datedebut = sqlrholiday.GetString(0);
+                    datefin = sqlrholiday.GetString(1);
 
-                    if (name_course != "" && namebasesql != "")
+                    if (datedebut != "" && namebasesql != "")
                     {
 
                         dynamic jobjectgeneric = new JObject();
 
                         jobjectgeneric.namebase = namebasesql;
-                        jobjectgeneric.datedebut = name_course;
-                        jobjectgeneric.datefin = code_course;
+                        jobjectgeneric.datedebut = datedebut;
+                        jobjectgeneric.datefin = datefin;
                         listeholiday.Add(jobjectgeneric);
                     }
 
                 }
                 connexionsql.Close();
 
-                string sqlcorse = "select  ISNULL([dbo].[T_SAL].EMail,ISNULL([T_SAL].AdresseMelProfessionnelle,'')),CAST(MatriculeSalarie AS NVARCHAR),CAST(SA_CompteurNumero AS NVARCHAR)," +
+                string sqlsalarie = "select  ISNULL([dbo].[T_SAL].EMail,ISNULL([T_SAL].AdresseMelProfessionnelle,'')),CAST(MatriculeSalarie AS NVARCHAR),CAST(SA_CompteurNumero AS NVARCHAR)," +
                     "( select top 1 TRIM (ISNULL(Code,'')) from [dbo].[T_HST_CONTRAT]  left join [dbo].[T_NATUREDECONTRAT] ON CodeNatureDeContrat=Code  where NumSalarie=SA_CompteurNumero  order by DateFinContrat asc), " +
                     " ( select top 1 CAST(CONVERT(NVARCHAR, DateDebutContrat, 23) AS NVARCHAR) from [dbo].[T_HST_CONTRAT]   where NumSalarie=SA_CompteurNumero order by DateFinContrat asc), " +
                     " (select CAST(count(NumSalarie) AS NVARCHAR) from [dbo].[T_ENF] where NumSalarie=SA_CompteurNumero), " +
@@ -439,7 +439,7 @@ namespace PelvaRix
 
 
                 connexionsql = connexionserversql(serversql, namebasesql, loginsql, passwordsql, isForm);
-                SqlDataReader sqlreader = new SqlCommand(sqlcorse, connexionsql).ExecuteReader();
+                SqlDataReader sqlreader = new SqlCommand(sqlsalarie, connexionsql).ExecuteReader();
                 while (sqlreader.Read())
                 {
                     email = sqlreader.GetString(0);
@@ -549,15 +549,15 @@ namespace PelvaRix
 
                 foreach (JObject comptconst in listecompteur)
                 {
-                    rubrique_code = "";
-                    constante_value = "";
+                    idcompteur = "";
+                    typecompteur = "";
                     constante_name = "";
 
                     foreach (var p in comptconst)
                     {
                         if (p.Key == "id")
                         {
-                            rubrique_code = p.Value.ToString();
+                            idcompteur = p.Value.ToString();
 
                         }
                         if (p.Key == "code")
@@ -567,30 +567,30 @@ namespace PelvaRix
                         }
                         if (p.Key == "type")
                         {
-                            constante_value = p.Value.ToString();
+                            typecompteur = p.Value.ToString();
 
                         }
                     }
 
-                    string sqlrequte = "";
-                    if (constante_value == "CONSTANTES")
+                    string sqlrequete = "";
+                    if (typecompteur == "CONSTANTES")
                     {
-                        sqlrequte = "SELECT  CASE WHEN AdresseMelProfessionnelle <> '' THEN AdresseMelProfessionnelle   ELSE [dbo].[T_SAL].EMail END,CAST(CAST(SUM(ISNULL(ValeurCumul,0)) as float) AS NVARCHAR(200)) FROM T_HCUM inner JOIN T_CST ON T_CST.CodeOperande1 = T_HCUM.Entite  inner join t_sal on t_sal.SA_CompteurNumero=T_HCUM.NumSalarie WHERE T_CST.TypeConstante = '6'  AND DateHist<= CAST(CAST(DATEPART(YEAR,getdate()) AS NVArchar(20))+'-12-31'  AS datetime) AND   DateHist>= CAST(CAST(DATEPART(YEAR,getdate()) AS NVArchar(20))+'-01-01'  AS datetime)AND  (AdresseMelProfessionnelle<>'' OR EMail<>'') AND CodeConstante=@code group by AdresseMelProfessionnelle,EMail order by  AdresseMelProfessionnelle,EMail";
+                        sqlrequete = "SELECT  CASE WHEN AdresseMelProfessionnelle <> '' THEN AdresseMelProfessionnelle   ELSE [dbo].[T_SAL].EMail END,CAST(CAST(SUM(ISNULL(ValeurCumul,0)) as float) AS NVARCHAR(200)) FROM T_HCUM inner JOIN T_CST ON T_CST.CodeOperande1 = T_HCUM.Entite  inner join t_sal on t_sal.SA_CompteurNumero=T_HCUM.NumSalarie WHERE T_CST.TypeConstante = '6'  AND DateHist<= CAST(CAST(DATEPART(YEAR,getdate()) AS NVArchar(20))+'-12-31'  AS datetime) AND   DateHist>= CAST(CAST(DATEPART(YEAR,getdate()) AS NVArchar(20))+'-01-01'  AS datetime)AND  (AdresseMelProfessionnelle<>'' OR EMail<>'') AND CodeConstante=@code group by AdresseMelProfessionnelle,EMail order by  AdresseMelProfessionnelle,EMail";
 
                     }
-                    if (constante_value == "RUBRIQUES")
+                    if (typecompteur == "RUBRIQUES")
                     {
-                        sqlrequte = "select CASE WHEN AdresseMelProfessionnelle <> '' THEN AdresseMelProfessionnelle ELSE [dbo].[T_SAL].EMail  END,CAST(ISNULL((SELECT top 1\tValeurNombre\tFROM T_HBNS\tINNER JOIN [T_RUB] ON T_RUB.CodeRubrique = T_HBNS.CodeRubrique\twhere T_RUB.CodeRubrique=@code AND T_HBNS.NumSalarie=SA_CompteurNumero order by T_HBNS.DateHist desc),0) AS NVARCHAR(200))  from t_sal    where   (AdresseMelProfessionnelle<>'' OR EMail<>'') ";
+                        sqlrequete = "select CASE WHEN AdresseMelProfessionnelle <> '' THEN AdresseMelProfessionnelle ELSE [dbo].[T_SAL].EMail  END,CAST(ISNULL((SELECT top 1\tValeurNombre\tFROM T_HBNS\tINNER JOIN [T_RUB] ON T_RUB.CodeRubrique = T_HBNS.CodeRubrique\twhere T_RUB.CodeRubrique=@code AND T_HBNS.NumSalarie=SA_CompteurNumero order by T_HBNS.DateHist desc),0) AS NVARCHAR(200))  from t_sal    where   (AdresseMelProfessionnelle<>'' OR EMail<>'') ";
                     }
-                    if (constante_value == "CONSTANTES_LAST")
+                    if (typecompteur == "CONSTANTES_LAST")
                     {
-                        sqlrequte = "SELECT  CASE WHEN AdresseMelProfessionnelle <> '' THEN AdresseMelProfessionnelle   ELSE [dbo].[T_SAL].EMail END,CAST(CAST(ISNULL(ValeurCumul,0) as float) AS NVARCHAR(200)) FROM T_HCUM inner JOIN T_CST ON T_CST.CodeOperande1 = T_HCUM.Entite  inner join t_sal on t_sal.SA_CompteurNumero=T_HCUM.NumSalarie WHERE T_CST.TypeConstante = '6'AND  DateHist>= DATEADD(month,-1,getdate()) AND DateHist<=EOMONTH (DATEADD(month,-1,getdate())) AND  (AdresseMelProfessionnelle<>'' OR EMail<>'') AND CodeConstante=@code  order by DateHist desc";
+                        sqlrequete = "SELECT  CASE WHEN AdresseMelProfessionnelle <> '' THEN AdresseMelProfessionnelle   ELSE [dbo].[T_SAL].EMail END,CAST(CAST(ISNULL(ValeurCumul,0) as float) AS NVARCHAR(200)) FROM T_HCUM inner JOIN T_CST ON T_CST.CodeOperande1 = T_HCUM.Entite  inner join t_sal on t_sal.SA_CompteurNumero=T_HCUM.NumSalarie WHERE T_CST.TypeConstante = '6'AND  DateHist>= DATEADD(month,-1,getdate()) AND DateHist<=EOMONTH (DATEADD(month,-1,getdate())) AND  (AdresseMelProfessionnelle<>'' OR EMail<>'') AND CodeConstante=@code  order by DateHist desc";
 
                     }
-                    if (sqlrequte != "")
+                    if (sqlrequete != "")
                     {
                         connexionsql = connexionserversql(serversql, namebasesql, loginsql, passwordsql, isForm);
-                        SqlCommand commandCompteur = new SqlCommand(sqlrequte, connexionsql);
+                        SqlCommand commandCompteur = new SqlCommand(sqlrequete, connexionsql);
                         commandCompteur.Parameters.AddWithValue("@code", constante_name);
                         SqlDataReader sqlCompteur = commandCompteur.ExecuteReader();
 
@@ -603,9 +603,9 @@ namespace PelvaRix
 
                             jobjectgeneric.namebase = namebasesql;
                             jobjectgeneric.valeur = codecategorie;
-                            jobjectgeneric.idcomtpeur = rubrique_code;
+                            jobjectgeneric.idcomtpeur = idcompteur;
                             jobjectgeneric.email = email;
-                            listetypenbegenerique.Add(jobjectgeneric);
+                            listevaleurscompteur.Add(jobjectgeneric);
 
                         }
                         connexionsql.Close();
@@ -721,7 +721,7 @@ namespace PelvaRix
 
             try
             {
-                var ret3 = await PostHolydApi(client, Newtonsoft.Json.JsonConvert.SerializeObject(listeholiday));
+                var ret3 = await PostHolidayApi(client, Newtonsoft.Json.JsonConvert.SerializeObject(listeholiday));
                 if (ret3 == 200)
                 {
                     if (isForm) progressBarSynchro.Value = 80;
@@ -738,7 +738,7 @@ namespace PelvaRix
             try
             {
                 string listeuser = Newtonsoft.Json.JsonConvert.SerializeObject(listeuserdepot);
-                var ret4 = await PostUserdApi(client, listeuser);
+                var ret4 = await PostUserApi(client, listeuser);
                 if (ret4 == 200)
                 {
                     if (isForm)
@@ -770,7 +770,7 @@ namespace PelvaRix
             {
                 string listeevent = Newtonsoft.Json.JsonConvert.SerializeObject(listeevents);
 
-                var ret5 = await PostEvennementdApi(client, listeevent);
+                var ret5 = await PostEvennementApi(client, listeevent);
                 if (ret5 == 200)
                 {
                     if (isForm)
@@ -800,7 +800,7 @@ namespace PelvaRix
 
             try
             {
-                var ret6 = await PostCompteurdApi(client, Newtonsoft.Json.JsonConvert.SerializeObject(listetypenbegenerique));
+                var ret6 = await PostCompteurApi(client, Newtonsoft.Json.JsonConvert.SerializeObject(listevaleurscompteur));
                 if (ret6 == 401) sqlerror += "Echec Synchro compteur key api";
                 else if (ret6 == 301) sqlerror += "Mettez à jour votre version";
                 else if (ret6 != 200) sqlerror += "Echec Synchro compteur ";
@@ -896,16 +896,16 @@ namespace PelvaRix
             return (int)response.StatusCode;
         }
 
-        private static async Task<int> PostHolydApi(HttpClient client, String listeholida)
+        private static async Task<int> PostHolidayApi(HttpClient client, String listeholiday)
         {
 
-            StringContent myContent = new StringContent(listeholida, Encoding.UTF8, "application/json");
+            StringContent myContent = new StringContent(listeholiday, Encoding.UTF8, "application/json");
 
             var response = await client.PostAsync($"api/holiday/sync", myContent).ConfigureAwait(false);
             return (int)response.StatusCode;
         }
 
-        private static async Task<int> PostUserdApi(HttpClient client, String listeuser)
+        private static async Task<int> PostUserApi(HttpClient client, String listeuser)
         {
 
             StringContent myContent = new StringContent(listeuser, Encoding.UTF8, "application/json");
@@ -914,7 +914,7 @@ namespace PelvaRix
             return (int)response.StatusCode;
         }
 
-        private static async Task<int> PostEvennementdApi(HttpClient client, String listeevent)
+        private static async Task<int> PostEvennementApi(HttpClient client, String listeevent)
         {
 
             StringContent myContent = new StringContent(listeevent, Encoding.UTF8, "application/json");
@@ -932,7 +932,7 @@ namespace PelvaRix
 
         }
 
-        private static async Task<int> PostCompteurdApi(HttpClient client, string listecompteur)
+        private static async Task<int> PostCompteurApi(HttpClient client, string listecompteur)
         {
 
             var response = await client.PutAsJsonAsync("compteursynchro/", listecompteur).ConfigureAwait(false);
@@ -1252,15 +1252,15 @@ namespace PelvaRix
                 {
 
 
-                    string basdir = "work";
-                    string exeConfigPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                    string outPutDirectory = Path.Combine(basdir, "Installation InterfacePelvaRix.msi");
+                    string workdir = "work";
+                    string curdir = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                    string msiname = Path.Combine(workdir, "Installation InterfacePelvaRix.msi");
 
-                    if (System.IO.Directory.Exists(exeConfigPath + "\\work"))
+                    if (System.IO.Directory.Exists(curdir + "\\work"))
                     {
                         try
                         {
-                            System.IO.Directory.Delete(exeConfigPath + "\\work", true);
+                            System.IO.Directory.Delete(curdir + "\\work", true);
 
                         }
                         catch (System.IO.IOException ie)
@@ -1274,8 +1274,8 @@ namespace PelvaRix
                     }
 
                     // Create directory   
-                    System.IO.Directory.CreateDirectory(exeConfigPath + "\\work");
-                    string path = exeConfigPath + "\\work\\interfacetimerh.zip";
+                    System.IO.Directory.CreateDirectory(curdir + "\\work");
+                    string path = curdir + "\\work\\interfacetimerh.zip";
                     using (WebClient client = new WebClient())
                     {
                         client.DownloadFile(BaseUri, path);
@@ -1288,7 +1288,7 @@ namespace PelvaRix
                             {
                                 using (ZipFile zip = ZipFile.Read(path))
                                 {
-                                    zip.ExtractAll(exeConfigPath + "\\work", ExtractExistingFileAction.Throw);
+                                    zip.ExtractAll(curdir + "\\work", ExtractExistingFileAction.Throw);
                                 }
                                 File.Delete(path);
                             }
@@ -1319,7 +1319,7 @@ namespace PelvaRix
                         startInfoinstall.Arguments = "/quiet ";
                     }
 
-                    startInfoinstall.FileName = exeConfigPath + '\\' + outPutDirectory;
+                    startInfoinstall.FileName = curdir + '\\' + msiname;
                     processinstall.StartInfo = startInfoinstall;
 
                     processinstall.Start();
