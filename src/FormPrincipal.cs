@@ -367,7 +367,7 @@ namespace PelvaRix
         {
 
         }
-        private void button1_Click(object sender, EventArgs e)
+        private void savepath_Click(object sender, EventArgs e)
         {
             // Both folders must be chosen before saving; the labels start empty and are only set
             // by a folder dialog or by loading dataimport.xml.
@@ -399,7 +399,6 @@ namespace PelvaRix
         private void startimport_Click(object sender, EventArgs e)
         {
             WithoutFOrm synchro = new WithoutFOrm();
-            ProgressBar progressBar = new ProgressBar();
             synchro.GenerateExport(true);
         }
 
@@ -893,7 +892,7 @@ namespace PelvaRix
             this.savepath.TabIndex = 4;
             this.savepath.Text = "Sauvegarder";
             this.savepath.UseVisualStyleBackColor = true;
-            this.savepath.Click += new EventHandler(this.button1_Click);
+            this.savepath.Click += new EventHandler(this.savepath_Click);
             // 
             // pathconnectimport
             // 

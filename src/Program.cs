@@ -26,18 +26,18 @@ namespace PelvaRix
             }
             else
             {
-                if (args.Length != 0 && args[0].ToString() == "/service")
+                if (args[0] == "/service")
                 {
                     ServiceBase[] ServicesToRun;
                     ServicesToRun = new ServiceBase[] { new UpdatePelvaRix() };
                     ServiceBase.Run(ServicesToRun);
 
                 }
-                else if(args.Length != 0 && args[0].ToString() == "/silentimport")
+                else if(args[0] == "/silentimport")
                 {
                     ImportSilently();
                 }
-                else if (args.Length != 0 && args[0].ToString() == "/silent")
+                else if (args[0] == "/silent")
                 {
 
  
@@ -49,21 +49,18 @@ namespace PelvaRix
 
 
         }
-        // Both silent modes wait for their task to end, run off this thread: the ProgressBar
-        // installs a WindowsFormsSynchronizationContext, on which a plain wait never ends.
+        // Both silent modes wait for their task to end, so the process exits once the work is done.
         private static void WorkSilently()
         {
 
-            WithoutFOrm NewForm = new WithoutFOrm();
-            ProgressBar barrechargement = new ProgressBar();
-            Task.Run(() => NewForm.synchroData(false, null)).Wait();
+            WithoutFOrm synchro = new WithoutFOrm();
+            Task.Run(() => synchro.synchroData(false, null)).Wait();
         }
         private static void ImportSilently()
         {
 
-            WithoutFOrm NewForm = new WithoutFOrm();
-            ProgressBar barrechargement = new ProgressBar();
-            Task.Run(() => NewForm.GenerateExport(false)).Wait();
+            WithoutFOrm synchro = new WithoutFOrm();
+            Task.Run(() => synchro.GenerateExport(false)).Wait();
         }
 
     }
