@@ -944,19 +944,19 @@ namespace PelvaRix
             var response = await client.PutAsJsonAsync("erreurlog/", listerreurlog).ConfigureAwait(false);
             return (int)response.StatusCode;
         }
-        private static async Task<String> PostExport(HttpClient client, String listsociete)
+        private static async Task<String> PostExport(HttpClient client, String listbase)
         {
 
-            StringContent myContent = new StringContent(listsociete, Encoding.UTF8, "application/json");
+            StringContent myContent = new StringContent(listbase, Encoding.UTF8, "application/json");
 
             var response = await client.PostAsync($"api/exportabsencesage", myContent).ConfigureAwait(false);
             return response.Content.ReadAsStringAsync().Result;
         }
 
-        private static async Task<String> PostExportMaladie(HttpClient client, String listsociete)
+        private static async Task<String> PostExportMaladie(HttpClient client, String listbase)
         {
 
-            StringContent myContent = new StringContent(listsociete, Encoding.UTF8, "application/json");
+            StringContent myContent = new StringContent(listbase, Encoding.UTF8, "application/json");
 
             var response = await client.PostAsync($"api/exportmaladiesage", myContent).ConfigureAwait(false);
             return response.Content.ReadAsStringAsync().Result;
@@ -1066,14 +1066,14 @@ namespace PelvaRix
                     return;
                 }
 
-                List<JObject> listesocietes = new List<JObject>();
+                List<JObject> listebases = new List<JObject>();
                 foreach (var nbd in list_bdd_sql)
                 {
                     namebase = nbd;
-                    dynamic jobjectsociete = new JObject();
+                    dynamic jobjectbase = new JObject();
 
-                    jobjectsociete.namebase = namebase;
-                    listesocietes.Add(jobjectsociete);
+                    jobjectbase.namebase = namebase;
+                    listebases.Add(jobjectbase);
 
                 }
 
@@ -1091,11 +1091,11 @@ namespace PelvaRix
 
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-                string listsociete = Newtonsoft.Json.JsonConvert.SerializeObject(listesocietes);
+                string listbase = Newtonsoft.Json.JsonConvert.SerializeObject(listebases);
 
                 try
                 {
-                    var json = await PostExport(client, listsociete);
+                    var json = await PostExport(client, listbase);
                     if (json != "")
                     {
                         JsonElement root = JsonDocument.Parse(json).RootElement;
@@ -1146,7 +1146,7 @@ namespace PelvaRix
 
                 try
                 {
-                    var json = await PostExportMaladie(client, listsociete);
+                    var json = await PostExportMaladie(client, listbase);
                     if (json != "")
                     {
                         JsonElement root = JsonDocument.Parse(json).RootElement;
